@@ -213,9 +213,9 @@ namespace Ozeki
 
             // The main component is put into CEF mode only when it has the expected container
             // type. Otherwise the cast yields null and the step is skipped.
-            var home = pageGSN_Main.AddChildType("Chat client home", typeof(Page_ChatClient_Home), OzVisibility.Hidden, "",
+            var home = pageGSN_Main.AddChildType("Chat client home", typeof(Page_ChatLogin_ContentSelector), OzVisibility.Hidden, "",
                 OzSessionType.CEF).GetComponent("Main") 
-            as OzGPC_SessionContainer<Page_ChatClient_Home>;
+            as OzGPC_SessionContainer<Page_ChatLogin_ContentSelector>;
             if (null != home)
                 home.OperationMode = OzSessionType.CEF;
 
