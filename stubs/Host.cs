@@ -160,16 +160,13 @@ namespace Ozeki
             => _redirections.TryGetValue(pageName, out var redirection) ? redirection(pageName, request).PageName : pageName;
     }
 
+    /// <summary>
+    /// The page to serve in place of the one asked for; the host serves it without a browser redirect.
+    /// </summary>
     public class OzHttpRedirectionEntry
     {
-        public OzHttpRedirectionEntry(string pageName, OzHttpRedirectType redirectType = OzHttpRedirectType.None)
-        {
-            PageName = pageName;
-            RedirectType = redirectType;
-        }
-
+        public OzHttpRedirectionEntry(string pageName, OzHttpRedirectType redirectType = OzHttpRedirectType.None) { PageName = pageName; }
         public string PageName { get; }
-        public OzHttpRedirectType RedirectType { get; }
     }
 
     public class OzHttpRequestParamsBasic
