@@ -49,9 +49,9 @@ namespace Ozeki
                 switchToFriendList(r.Session, r.Session.UserID);
                 return;
             }
-            // Before the chat login form exists, the login form is always shown and the session is
-            // not checked.
-            if (null == _chatLogin)
+            // Before the chat login form exists, the login form is shown unless the session already
+            // holds a chat login.
+            if (null == _chatLogin && !IsLoggedIn(r.Session, out _))
             {
                 switchToChatLogin();
                 return;

@@ -138,6 +138,11 @@ namespace Ozeki
             var good = Host.Get(user, "a=Chat/Chat client home&username=" + chatUser.Name + "&password=pw", "Mobile", form.Session).Body;
             Assert.Contains(">Chat of " + chatUser.Name + "<", good);
             Assert.Contains(">Chat of " + chatUser.Name + "<", Host.Get(user, "a=Chat/Chat client home", "Mobile", form.Session).Body);
+            var saved = new OzHttpRequestParams { Session = new OzHttpSession("Mobile") };
+            saved.Session.SetPersistentSessionData("LoginForm_Chat_ChatAccount", chatUser.ID);
+            var fresh = new Page_ChatLogin_ContentSelector();
+            fresh.IndexB(saved);
+            Assert.IsType<Page_ChatForDesktop>(fresh.Content);
         }
 
         [Fact]
