@@ -16,7 +16,7 @@ namespace Ozeki
 
             insert(idx++, createDeviceNumberLabel());
             insert(idx++, createStationIDLabel());
-            insert(idx++, crateDesktopButtonList());
+            insert(idx++, createDesktopButtonList());
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Ozeki
             InsertRow(index, row);
         }
 
-        private OzGPC crateDesktopButtonList()
+        private OzGPC createDesktopButtonList()
         {
             var list = new OzGPC_List();
             list.AddClass("buttonDesktop");
