@@ -11,9 +11,8 @@ namespace Ozeki
 
         protected override void FriendList_OnFriendLinkClicked(object sender, OzEventArgs<OzAjaxUpdateArgs, OzFriend> e)
         {
-            OzFriend item2 = e.Item2;
             // A null friend here would throw when reading its ID.
-            e.Item1.Response.NavigateTo("?a=Home&Friend=" + item2.ID);
+            e.Item1.Response.NavigateTo("?a=Home&Friend=" + e.Item2.ID);
         }
     }
 }
